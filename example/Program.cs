@@ -12,7 +12,7 @@ namespace LormeDor.Plugin.Front.BarcodeEan13.Example
     {
         public static void Main()
         {
-            using (var plugin = new BarcodeEan13Plugin())
+            using (new BarcodeEan13Plugin())
             {
                 foreach (var cheque in PluginContext.Notifications.PrintCashCheque(Guid.NewGuid()))
                 {
