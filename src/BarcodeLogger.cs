@@ -22,7 +22,7 @@ namespace LormeDor.Plugin.Front.BarcodeEan13
             if (directoryFiles.Any())
             {
                 // Only the first matching file is used if several share the same prefix.
-                var currentDayFile = Array.Find(directoryFiles, f => IsCurrentDayFileExists(f.Name, barcode));
+                var currentDayFile = Array.Find(directoryFiles, f => IsCurrentDayFile(f.Name, barcode));
 
                 if (currentDayFile != null)
                 {
@@ -49,7 +49,7 @@ namespace LormeDor.Plugin.Front.BarcodeEan13
         /// same calendar day. The year is not included, so the same date in another year matches
         /// too.
         /// </summary>
-        private static bool IsCurrentDayFileExists(string fileName, string barcode)
+        private static bool IsCurrentDayFile(string fileName, string barcode)
         {
             int startIndex = 0;
             int count = 8;
