@@ -6,6 +6,7 @@ using Resto.Front.Api;
 using Resto.Front.Api.Attributes;
 using Resto.Front.Api.Data.Cheques;
 using Resto.Front.Api.Extensions;
+using Resto.Front.Api.RemotingHelpers;
 using Resto.Framework.Common.Print.Tags.Xml;
 using System.Xml.Linq;
 
@@ -29,7 +30,7 @@ namespace LormeDor.Plugin.Front.BarcodeEan13
                 // The subscription is held so that Dispose can detach it; the external operation
                 // is not added to the set.
                 this.subscriptions.Add(PluginContext.Notifications.SubscribeOnCashChequePrinting(AddBarcodeToBill));
-                PluginContext.Operations.RegisterExternalOperation("BARCODEEAN13", "GetOrderAdditionalPrintInfoExternal", new Resto.Front.Api.RemotingHelpers.RemotableFunc<byte[], byte[]>(GetOrderAdditionalPrintInfoExternal));
+                PluginContext.Operations.RegisterExternalOperation("BARCODEEAN13", "GetOrderAdditionalPrintInfoExternal", new RemotableFunc<byte[], byte[]>(GetOrderAdditionalPrintInfoExternal));
             }
             catch (Exception e)
             {
